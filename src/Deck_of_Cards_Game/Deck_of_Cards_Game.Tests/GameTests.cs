@@ -61,11 +61,11 @@ namespace WarCardGame.Tests
             {
                 Flip flip = game.Flips[i];
                 Assert.Equal(Rank(flip.PlayerCard) == Rank(flip.OpponentCard), flip.War);
-                List<string> player, opponent;
-                if (i == 0) PlayedGame.ReadTable(game.Setup, out player, out opponent);
-                else { player = game.Flips[i - 1].PlayerDeck; opponent = game.Flips[i - 1].OpponentDeck; }
                 if (flip.War)
                 {
+                    List<string> player, opponent;
+                    if (i == 0) PlayedGame.ReadTable(game.Setup, out player, out opponent);
+                    else { player = game.Flips[i - 1].PlayerDeck; opponent = game.Flips[i - 1].OpponentDeck; }
                     // Each side wagers its flipped card and, while it has more than one card left, one face-down card.
                     Assert.Contains(flip.PlayerCard, flip.Wager);
                     Assert.Contains(flip.OpponentCard, flip.Wager);
