@@ -58,17 +58,17 @@ namespace WarCardGame
 
             // Shuffle the Deck
             Random RandomNumber = new Random();
-            int MethodRandomVar = 0; ;
+            int RandomIndex = 0;
             for (int i = InitialDeck.Count; i > 0; i--)
             {
                 // Select a random Index from the list.
-                MethodRandomVar = RandomNumber.Next(0, InitialDeck.Count);
+                RandomIndex = RandomNumber.Next(0, InitialDeck.Count);
 
                 // Add it to the new list.
-                ShuffledDeck.Add(InitialDeck[MethodRandomVar]);
+                ShuffledDeck.Add(InitialDeck[RandomIndex]);
 
                 // Remove it from the input list.
-                InitialDeck.RemoveAt(MethodRandomVar);
+                InitialDeck.RemoveAt(RandomIndex);
             }
 
             return ShuffledDeck;
