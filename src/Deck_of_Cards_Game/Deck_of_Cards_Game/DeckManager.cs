@@ -43,7 +43,7 @@ namespace WarCardGame
             for (int i = 0; i < CardTypes.Length; i++)
             {
                 // One of each Suit.
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < Suits.Length; j++)
                 {
                     Deck.Add(CardTypes[i] + " (" +Suits[j] +")"); 
                 }
